@@ -1,0 +1,124 @@
+using System;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+
+
+namespace DiamondIntegration
+{
+    public static class DataObjectHelper
+    {
+        #region Drag
+
+        /// <summary>
+        /// Mirrors the Win32 DROPFILES header, so the field order must not change; the file list is
+        /// placed straight after it in the same memory block.
+        /// </summary>
+        internal struct _DROPFILES
+        {
+            public int pFiles;
+            public int X;
+            public int Y;
+            public bool fNC;
+            public bool fWide;
+        }
+
+        /// <summary>
+        /// Create data object from strings
+        /// </summary>
+        public static DataObject GetDataObject(string[] strFiles)
+        {
+            // get total size, in bytes, of file list
+
+            int nBytes = 0;
+
+            for (int i = 0; i <= strFiles.GetUpperBound(0); i++)
+                nBytes += strFiles[i].Length + 1;
+
+            // One more zero ends the list, so it ends with two zeros; for {"a.txt", "b"} that
+            // gives 6 + 2 + 1 = 9 bytes.
+            nBytes += 1;
+
+            // convert file list to ASCII
+            byte[] ascii = new byte[nBytes];
+            int iAscii = 0;
+
+            for (int i = 0; i <= strFiles.GetUpperBound(0); i++)
+            {
+                // Each char is written as a single byte, matching fWide being false below.
+                for (int j = 0; j < strFiles[i].Length; j++)
+                    ascii[iAscii++] = (byte) strFiles[i][j];
+
+                ascii[iAscii++] = 0;
+            }
+
+            ascii[iAscii++] = 0;
+
+            // allocate global memory for the file list
+
+            IntPtr lpszFiles = IntPtr.Zero;
+
+            lpszFiles =
+                Marshal.AllocHGlobal(Marshal.SizeOf< _DROPFILES>(
+                    new _DROPFILES()) + nBytes);
+
+            // if out of memory, exit
+            if (lpszFiles == IntPtr.Zero)
+                return null;
+
+            // create a _DROPFILES object and copy it to global memory
+            _DROPFILES df = new _DROPFILES();
+
+            // pFiles is the offset from the start of the block to the list, which begins right
+            // after the header.
+            df.pFiles = Marshal.SizeOf< _DROPFILES>(df);
+            df.fWide = false;
+            Marshal.StructureToPtr< _DROPFILES>(df, lpszFiles, true);
+
+            // copy file list to global memory
+            // (memory blocks are pointers, so use IntPtr for aribmetic)
+
+            IntPtr lpFiles = new IntPtr(lpszFiles.ToInt64() +
+                                        Marshal.SizeOf< _DROPFILES>(df));
+
+            // The list is copied to that same offset, so it lands where pFiles points.
+            Marshal.Copy(ascii, 0, lpFiles, nBytes);
+
+            // create a format
+            short CF_HDROP = 15;
+
+            System.Runtime.InteropServices.ComTypes.FORMATETC FMTEQ =
+                new System.Runtime.InteropServices.ComTypes.
+                FORMATETC();
+
+            FMTEQ.cfFormat = CF_HDROP;
+            FMTEQ.dwAspect =
+                System.Runtime.InteropServices.ComTypes.DVASPECT.
+                DVASPECT_CONTENT;
+            // -1 asks for the whole content rather than one page.
+            FMTEQ.lindex = -1;
+            FMTEQ.tymed =
+                System.Runtime.InteropServices.ComTypes.
+                    TYMED.TYMED_HGLOBAL;
+
+            // create medium and copy everything to it
+
+            System.Runtime.InteropServices.ComTypes.STGMEDIUM STGMED =
+                new System.Runtime.InteropServices.ComTypes.
+                STGMEDIUM();
+
+            // The medium carries the one block holding both the header and the list.
+            STGMED.unionmember = lpszFiles;
+            STGMED.tymed =
+                System.Runtime.InteropServices.ComTypes.
+                    TYMED.TYMED_HGLOBAL;
+
+            // create data object and store objects
+            DataObject DataObj = new DataObject();
+            ((System.Runtime.InteropServices.ComTypes.IDataObject)DataObj).SetData(ref FMTEQ, ref STGMED, false);
+
+            return DataObj;
+        }
+
+        #endregion
+    }
+}

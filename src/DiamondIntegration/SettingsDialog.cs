@@ -1,0 +1,115 @@
+using System;
+using System.Windows.Forms;
+
+using NorviTo.Wrappers;
+
+namespace DiamondIntegration
+{
+    public partial class SettingsDialog : Form
+    {
+        public SettingsDialog()
+        {
+            InitializeComponent();
+            buttonLicensing.Visible = false;
+        }
+
+        /// <summary>
+        /// Load copies stored settings into the controls. Value throws ArgumentOutOfRangeException
+        /// outside the designer's limits, so stored values must lie within 20–500 for gamma, 3–9
+        /// for both smoothing strengths, 3–30 for sharpening effect and 5–40 for sharpening
+        /// strength.
+        /// </summary>
+        private void SettingsDialog_Load(object sender, EventArgs e)
+        {
+            checkBoxBinned.Checked = NorviTo.CaptureSettings.BinnedCapture;
+            checkBoxInternational.Checked = NorviTo.CaptureSettings.UseInternationalTeeth;
+
+            // Setting Checked to true raises CheckedChanged, which enables the matching up-down.
+            // The up-downs start disabled, so a setting that stays unchecked leaves them greyed
+            // out.
+            checkBoxGamma.Checked = NorviTo.CaptureSettings.AutomationApplyGamma;
+            numericUpDownGammaAmount.Value = (decimal)NorviTo.CaptureSettings.AutomationGammaAmount;
+
+            checkBoxPreSmoothing.Checked = NorviTo.CaptureSettings.AutomationApplyPreSmoothing;
+            numericUpDownPreSmoothing.Value = (decimal)NorviTo.CaptureSettings.AutomationPreSmoothingStrength;
+
+            checkBoxSharpening.Checked = NorviTo.CaptureSettings.AutomationApplySharpening;
+            numericUpDownSharpeningEffect.Value = (decimal)NorviTo.CaptureSettings.AutomationSharpeningEffect;
+            numericUpDownSharpeningStrength.Value = (decimal)NorviTo.CaptureSettings.AutomationSharpeningStrength;
+
+            checkBoxPostSmoothing.Checked = NorviTo.CaptureSettings.AutomationApplyPostSmoothing;
+            numericUpDownPostSmoothing.Value = (decimal)NorviTo.CaptureSettings.AutomationPostSmoothingStrength;
+        }
+
+        /// <summary>
+        /// FormClosed fires however the dialog closes, including the title-bar close button, so
+        /// edits are saved even without Done.
+        /// </summary>
+        private void SettingsDialog_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            NorviTo.CaptureSettings.BinnedCapture = checkBoxBinned.Checked;
+            NorviTo.CaptureSettings.UseInternationalTeeth = checkBoxInternational.Checked;
+
+            NorviTo.CaptureSettings.AutomationApplyGamma = checkBoxGamma.Checked;
+            // The up-downs show no decimal places, so the int cast keeps the shown number; 80
+            // stays 80.
+            NorviTo.CaptureSettings.AutomationGammaAmount = (int)numericUpDownGammaAmount.Value;
+
+            NorviTo.CaptureSettings.AutomationApplyPreSmoothing = checkBoxPreSmoothing.Checked;
+            NorviTo.CaptureSettings.AutomationPreSmoothingStrength = (int)numericUpDownPreSmoothing.Value;
+
+            NorviTo.CaptureSettings.AutomationApplySharpening = checkBoxSharpening.Checked;
+            NorviTo.CaptureSettings.AutomationSharpeningEffect = (int)numericUpDownSharpeningEffect.Value;
+            NorviTo.CaptureSettings.AutomationSharpeningStrength = (int)numericUpDownSharpeningStrength.Value;
+
+            NorviTo.CaptureSettings.AutomationApplyPostSmoothing = checkBoxPostSmoothing.Checked;
+            NorviTo.CaptureSettings.AutomationPostSmoothingStrength = (int)numericUpDownPostSmoothing.Value;
+        }
+
+        private void buttonAdvanced_Click(object sender, EventArgs e)
+        {
+            // A form shown with ShowDialog is not disposed on close, so using releases it.
+            using (NorviTo.BaeSensorSettingsDialog dlg = new NorviTo.BaeSensorSettingsDialog())
+            {
+                dlg.ShowDialog(this);
+            }
+        }
+
+        private void buttonLicensing_Click(object sender, EventArgs e)
+        {
+            LicensingDialog dlg = new LicensingDialog();
+            dlg.XrayWrapper = XrayWrapper;
+            using (dlg)
+            {
+                dlg.ShowDialog(this);
+            }
+        }
+
+        /// <summary>
+        /// A strength is editable only while its box is ticked, but it is saved either way.
+        /// </summary>
+        private void checkBoxGamma_CheckedChanged(object sender, EventArgs e)
+        {
+            numericUpDownGammaAmount.Enabled = checkBoxGamma.Checked;
+        }
+
+        private void checkBoxPreSmoothing_CheckedChanged(object sender, EventArgs e)
+        {
+            numericUpDownPreSmoothing.Enabled = checkBoxPreSmoothing.Checked;
+        }
+
+        private void checkBoxSharpening_CheckedChanged(object sender, EventArgs e)
+        {
+            numericUpDownSharpeningEffect.Enabled = checkBoxSharpening.Checked;
+            numericUpDownSharpeningStrength.Enabled = checkBoxSharpening.Checked;
+        }
+
+        private void checkBoxPostSmoothing_CheckedChanged(object sender, EventArgs e)
+        {
+            numericUpDownPostSmoothing.Enabled = checkBoxPostSmoothing.Checked;
+        }
+
+        // IXRay wrapper
+        public IXrayWrapper XrayWrapper { get; set; }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Windows.Forms;
+using System.IO;
+
+namespace NorviTo
+{
+    public partial class DCAirSensorSettingsDialog : Form
+    {
+        public DCAirSensorSettingsDialog()
+        {
+            InitializeComponent();
+
+        }
+
+        private void DCAirSensorSettingsDialog_Load(object sender, EventArgs e)
+        {
+        }
+
+        private void DCAirSensorSettingsDialog_FormClosed(object sender, FormClosedEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Fires only when Checked changes; until then the filter boxes keep their designer state.
+        /// </summary>
+        private void checkBoxUseCustomImageFilter_CheckedChanged(object sender, EventArgs e)
+        {
+            numericUpDownEqDetail.Enabled = checkBoxUseCustomImageFilter.Checked;
+            numericUpDownEqStrength.Enabled = checkBoxUseCustomImageFilter.Checked;
+            numericUpDownSmoothening.Enabled = checkBoxUseCustomImageFilter.Checked;
+        }
+
+        private void buttonCorrectionFolder_Click(object sender, EventArgs e)
+        {
+            using (FolderBrowserDialog folderDialog = new FolderBrowserDialog())
+            {
+                // Empty or missing paths fail this check and the dialog opens at its default
+                // folder.
+                if (Directory.Exists(textBoxCorrectionFolder.Text))
+                {
+                    // change current path for folder dialog
+                    folderDialog.SelectedPath = textBoxCorrectionFolder.Text;
+                }
+                // No new folders can be made here; cancelling leaves the text box unchanged.
+                folderDialog.ShowNewFolderButton = false;
+                if (folderDialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    textBoxCorrectionFolder.Text = folderDialog.SelectedPath;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,181 @@
+namespace NorviTo
+{
+    partial class e2vSensorSettingsDialog
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        private System.Windows.Forms.Button buttonDone;
+        private System.Windows.Forms.NumericUpDown numericUpDownIntegrationTime;
+        private System.Windows.Forms.Label labelIntegrationTime;
+        private System.Windows.Forms.ComboBox comboBoxSensorGain;
+        private System.Windows.Forms.Label labelSensorGain;
+        private System.Windows.Forms.ComboBox comboBoxTriggeringLevel;
+        private System.Windows.Forms.Label labelTriggeringLevel;
+        private System.Windows.Forms.Button buttonCorrectionFolder;
+        private System.Windows.Forms.TextBox textBoxCorrectionFolder;
+        private System.Windows.Forms.Label labelCorrectionFolder;
+        private System.Windows.Forms.CheckBox checkBoxUseCorrectionFiles;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.buttonDone = new System.Windows.Forms.Button();
+            this.numericUpDownIntegrationTime = new System.Windows.Forms.NumericUpDown();
+            this.labelIntegrationTime = new System.Windows.Forms.Label();
+            this.comboBoxSensorGain = new System.Windows.Forms.ComboBox();
+            this.labelSensorGain = new System.Windows.Forms.Label();
+            this.comboBoxTriggeringLevel = new System.Windows.Forms.ComboBox();
+            this.labelTriggeringLevel = new System.Windows.Forms.Label();
+            this.buttonCorrectionFolder = new System.Windows.Forms.Button();
+            this.textBoxCorrectionFolder = new System.Windows.Forms.TextBox();
+            this.labelCorrectionFolder = new System.Windows.Forms.Label();
+            this.checkBoxUseCorrectionFiles = new System.Windows.Forms.CheckBox();
+
+            ((System.ComponentModel.ISupportInitialize)(this.numericUpDownIntegrationTime)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // buttonDone
+            // 
+            this.buttonDone.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.buttonDone.Location = new System.Drawing.Point(104, 154);
+            this.buttonDone.Name = "buttonDone";
+            this.buttonDone.Size = new System.Drawing.Size(75, 23);
+            this.buttonDone.TabIndex = 10;
+            this.buttonDone.Text = "Done";
+            this.buttonDone.UseVisualStyleBackColor = true;
+            // 
+            // numericUpDownIntegrationTime
+            // 
+            this.numericUpDownIntegrationTime.Increment = new decimal(new int[] { 100, 0, 0, 0 });
+            this.numericUpDownIntegrationTime.Location = new System.Drawing.Point(136, 39);
+            this.numericUpDownIntegrationTime.Maximum = new decimal(new int[] { 2500, 0, 0, 0 });
+            this.numericUpDownIntegrationTime.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
+            this.numericUpDownIntegrationTime.Name = "numericUpDownIntegrationTime";
+            this.numericUpDownIntegrationTime.Size = new System.Drawing.Size(50, 20);
+            this.numericUpDownIntegrationTime.TabIndex = 3;
+            this.numericUpDownIntegrationTime.Value = new decimal(new int[] { 700, 0, 0, 0 });
+            //
+            // labelIntegrationTime
+            //
+            this.labelIntegrationTime.AutoSize = true;
+            this.labelIntegrationTime.Location = new System.Drawing.Point(10, 41);
+            this.labelIntegrationTime.Name = "labelIntegrationTime";
+            this.labelIntegrationTime.Size = new System.Drawing.Size(120, 13);
+            this.labelIntegrationTime.TabIndex = 2;
+            this.labelIntegrationTime.Text = "Integration Time (msec):";
+            // 
+            // comboBoxSensorGain
+            // 
+            this.comboBoxSensorGain.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBoxSensorGain.FormattingEnabled = true;
+            this.comboBoxSensorGain.Items.AddRange(new object[] { "1.0", "1.2", "1.5", "2.0", "4.0", "6.0" });
+            this.comboBoxSensorGain.Location = new System.Drawing.Point(97, 12);
+            this.comboBoxSensorGain.Name = "comboBoxSensorGain";
+            this.comboBoxSensorGain.Size = new System.Drawing.Size(89, 21);
+            this.comboBoxSensorGain.TabIndex = 1;
+            //
+            // labelSensorGain
+            //
+            this.labelSensorGain.AutoSize = true;
+            this.labelSensorGain.Location = new System.Drawing.Point(23, 15);
+            this.labelSensorGain.Name = "labelSensorGain";
+            this.labelSensorGain.Size = new System.Drawing.Size(68, 13);
+            this.labelSensorGain.TabIndex = 0;
+            this.labelSensorGain.Text = "Sensor Gain:";
+            // 
+            // comboBoxTriggeringLevel
+            // 
+            this.comboBoxTriggeringLevel.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBoxTriggeringLevel.FormattingEnabled = true;
+            this.comboBoxTriggeringLevel.Items.AddRange(new object[] { "0 mV", "20 mV", "40 mV", "60 mV", "80 mV", "100 mV", "120 mV", "140 mV", "160 mV", "180 mV", "200 mV", "250 mV", "300 mV", "400 mV", "550 mV", "800 mV" });
+            this.comboBoxTriggeringLevel.Location = new System.Drawing.Point(115, 65);
+            this.comboBoxTriggeringLevel.Name = "comboBoxTriggeringLevel";
+            this.comboBoxTriggeringLevel.Size = new System.Drawing.Size(71, 21);
+            this.comboBoxTriggeringLevel.TabIndex = 5;
+            //
+            // labelTriggeringLevel
+            //
+            this.labelTriggeringLevel.AutoSize = true;
+            this.labelTriggeringLevel.Location = new System.Drawing.Point(23, 68);
+            this.labelTriggeringLevel.Name = "labelTriggeringLevel";
+            this.labelTriggeringLevel.Size = new System.Drawing.Size(86, 13);
+            this.labelTriggeringLevel.TabIndex = 4;
+            this.labelTriggeringLevel.Text = "Triggering Level:";
+            //
+            // buttonCorrectionFolder
+            //
+            this.buttonCorrectionFolder.Location = new System.Drawing.Point(192, 125);
+            this.buttonCorrectionFolder.Name = "buttonCorrectionFolder";
+            this.buttonCorrectionFolder.Size = new System.Drawing.Size(75, 23);
+            this.buttonCorrectionFolder.TabIndex = 9;
+            this.buttonCorrectionFolder.Text = "Browse";
+            this.buttonCorrectionFolder.UseVisualStyleBackColor = true;
+            this.buttonCorrectionFolder.Click += new System.EventHandler(this.buttonCorrectionFolder_Click);
+            // 
+            // textBoxCorrectionFolder
+            //
+            this.textBoxCorrectionFolder.Location = new System.Drawing.Point(12, 128);
+            this.textBoxCorrectionFolder.Name = "textBoxCorrectionFolder";
+            this.textBoxCorrectionFolder.Size = new System.Drawing.Size(174, 20);
+            this.textBoxCorrectionFolder.TabIndex = 8;
+            //
+            // labelCorrectionFolder
+            //
+            this.labelCorrectionFolder.AutoSize = true;
+            this.labelCorrectionFolder.Location = new System.Drawing.Point(10, 112);
+            this.labelCorrectionFolder.Name = "labelCorrectionFolder";
+            this.labelCorrectionFolder.Size = new System.Drawing.Size(90, 13);
+            this.labelCorrectionFolder.TabIndex = 7;
+            this.labelCorrectionFolder.Text = "Correction Folder:";
+            //
+            // checkBoxUseCorrectionFiles
+            //
+            this.checkBoxUseCorrectionFiles.AutoSize = true;
+            this.checkBoxUseCorrectionFiles.Location = new System.Drawing.Point(13, 92);
+            this.checkBoxUseCorrectionFiles.Name = "checkBoxUseCorrectionFiles";
+            this.checkBoxUseCorrectionFiles.Size = new System.Drawing.Size(120, 17);
+            this.checkBoxUseCorrectionFiles.TabIndex = 6;
+            this.checkBoxUseCorrectionFiles.Text = "Use Correction Files";
+            this.checkBoxUseCorrectionFiles.UseVisualStyleBackColor = true;
+            // 
+            // e2vSensorSettingsDialog
+            // 
+            this.AcceptButton = this.buttonDone;
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
+            this.ClientSize = new System.Drawing.Size(283, 190);
+            this.Controls.Add(this.checkBoxUseCorrectionFiles);
+            this.Controls.Add(this.buttonCorrectionFolder);
+            this.Controls.Add(this.textBoxCorrectionFolder);
+            this.Controls.Add(this.labelCorrectionFolder);
+            this.Controls.Add(this.comboBoxTriggeringLevel);
+            this.Controls.Add(this.labelTriggeringLevel);
+            this.Controls.Add(this.comboBoxSensorGain);
+            this.Controls.Add(this.labelSensorGain);
+            this.Controls.Add(this.buttonDone);
+            this.Controls.Add(this.numericUpDownIntegrationTime);
+            this.Controls.Add(this.labelIntegrationTime);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "e2vSensorSettingsDialog";
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.Text = "Advanced Settings";
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.e2vSensorSettingsDialog_FormClosed);
+            this.Load += new System.EventHandler(this.e2vSensorSettingsDialog_Load);
+
+            ((System.ComponentModel.ISupportInitialize)(this.numericUpDownIntegrationTime)).EndInit();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+    }
+}
