@@ -58,7 +58,7 @@ namespace DiamondIntegration
 				{
 					// Only the first Width bytes of each stride are copied, which assumes one byte
 					// per pixel.
-					Marshal.Copy(new IntPtr(data.Scan0.ToInt32() + data.Stride * row), scanline, 0, bitmap.Width);
+					Marshal.Copy(new IntPtr(data.Scan0.ToInt64() + data.Stride * row), scanline, 0, bitmap.Width);
 					// The row test includes both ends, so rows 5 to 7 are painted white from
 					// column 5 onward.
 					if (drawCalLine && row >= lineOffset && row <= lineOffset + lineThickness)

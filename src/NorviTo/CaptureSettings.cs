@@ -541,6 +541,102 @@ namespace NorviTo
             set { WritePropertyValue("ClusterCounterThreshold", value); }
         }
 
+        /// <summary>
+        /// Gets or sets the sensor gain, as the index into the gain list of the e2v dialogs.
+        /// </summary>
+        [SettingSection("Xray")]
+        [DefaultSettingValue("0")]
+        [UserScopedSetting()]
+        public static int SensorGain
+        {
+            get { return (int)ReadPropertyValue("SensorGain"); }
+            set { WritePropertyValue("SensorGain", value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the triggering level of the sensor in mV.
+        /// </summary>
+        [SettingSection("Xray")]
+        [DefaultSettingValue("250")]
+        [UserScopedSetting()]
+        public static int TriggeringLevel
+        {
+            get { return (int)ReadPropertyValue("TriggeringLevel"); }
+            set { WritePropertyValue("TriggeringLevel", value); }
+        }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether to load the sensor's correction file when arming.
+        /// </summary>
+        [SettingSection("Xray")]
+        [DefaultSettingValue("False")]
+        [UserScopedSetting()]
+        public static bool UseCorrectionFiles
+        {
+            get { return (bool)ReadPropertyValue("UseCorrectionFiles"); }
+            set { WritePropertyValue("UseCorrectionFiles", value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the folder that holds the sensors' correction files.
+        /// </summary>
+        [SettingSection("Xray")]
+        [DefaultSettingValue("")]
+        [UserScopedSetting()]
+        public static string CorrectionFilesFolder
+        {
+            get { return (string)ReadPropertyValue("CorrectionFilesFolder"); }
+            set { WritePropertyValue("CorrectionFilesFolder", value); }
+        }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether to use the custom image filter of the DCAir sensor.
+        /// </summary>
+        [SettingSection("Xray")]
+        [DefaultSettingValue("False")]
+        [UserScopedSetting()]
+        public static bool UseCustomImageFilter
+        {
+            get { return (bool)ReadPropertyValue("UseCustomImageFilter"); }
+            set { WritePropertyValue("UseCustomImageFilter", value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the equalization detail of the custom image filter.
+        /// </summary>
+        [SettingSection("Xray")]
+        [DefaultSettingValue("100")]
+        [UserScopedSetting()]
+        public static int EqDetail
+        {
+            get { return (int)ReadPropertyValue("EqDetail"); }
+            set { WritePropertyValue("EqDetail", value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the equalization strength of the custom image filter.
+        /// </summary>
+        [SettingSection("Xray")]
+        [DefaultSettingValue("100")]
+        [UserScopedSetting()]
+        public static int EqStrength
+        {
+            get { return (int)ReadPropertyValue("EqStrength"); }
+            set { WritePropertyValue("EqStrength", value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the smoothening of the custom image filter.
+        /// </summary>
+        [SettingSection("Xray")]
+        [DefaultSettingValue("100")]
+        [UserScopedSetting()]
+        public static int Smoothening
+        {
+            get { return (int)ReadPropertyValue("Smoothening"); }
+            set { WritePropertyValue("Smoothening", value); }
+        }
+
         #endregion
 
         #region xray vendor enhancement settings

@@ -14,10 +14,23 @@ namespace NorviTo
 
         private void DCAirSensorSettingsDialog_Load(object sender, EventArgs e)
         {
+            textBoxCorrectionFolder.Text = CaptureSettings.CorrectionFilesFolder;
+            // Setting Checked to true raises CheckedChanged, which enables the filter boxes.
+            checkBoxUseCustomImageFilter.Checked = CaptureSettings.UseCustomImageFilter;
+            numericUpDownEqDetail.Value = CaptureSettings.EqDetail;
+            numericUpDownEqStrength.Value = CaptureSettings.EqStrength;
+            numericUpDownSmoothening.Value = CaptureSettings.Smoothening;
         }
 
         private void DCAirSensorSettingsDialog_FormClosed(object sender, FormClosedEventArgs e)
         {
+            // FormClosed fires however the dialog closes, so edits are saved even without pressing
+            // Done.
+            CaptureSettings.CorrectionFilesFolder = textBoxCorrectionFolder.Text;
+            CaptureSettings.UseCustomImageFilter = checkBoxUseCustomImageFilter.Checked;
+            CaptureSettings.EqDetail = (int)numericUpDownEqDetail.Value;
+            CaptureSettings.EqStrength = (int)numericUpDownEqStrength.Value;
+            CaptureSettings.Smoothening = (int)numericUpDownSmoothening.Value;
         }
 
         /// <summary>

@@ -424,7 +424,7 @@ namespace NorviTo
 
             for (int row = 0; row < bitmap.Height; ++row)
             {
-                Marshal.Copy(new IntPtr((bitmapData.Scan0.ToInt32() + (bitmapData.Stride * row))), 
+                Marshal.Copy(new IntPtr((bitmapData.Scan0.ToInt64() + (bitmapData.Stride * row))), 
                     dst, bitmap.Width * row, bitmap.Width);
             }
 
@@ -438,11 +438,41 @@ namespace NorviTo
 
             for (int row = 0; row < bitmap.Height; ++row)
             {
-                Marshal.Copy(src, bitmap.Width * row, new IntPtr((bitmapData.Scan0.ToInt32() + (bitmapData.Stride * row))),
+                Marshal.Copy(src, bitmap.Width * row, new IntPtr((bitmapData.Scan0.ToInt64() + (bitmapData.Stride * row))),
                     bitmap.Width);
             }
 
             bitmap.UnlockBits(bitmapData);
+        }
+
+        /// <summary>
+        /// buffer holds width*height 16-bit samples in packed rows, the layout AutoExposure.Apply
+        /// works on; each pixel of the gray bitmap is its sample's high byte.
+        /// </summary>
+        unsafe static public Bitmap Create8BppIndexedGrayBitmap(int width, int height, IntPtr buffer)
+        {
+            Bitmap bitmap = Create8BppIndexedGrayBitmap(width, height);
+
+            BitmapData data = bitmap.LockBits(
+                new Rectangle(Point.Empty, bitmap.Size),
+                ImageLockMode.WriteOnly,
+                bitmap.PixelFormat);
+
+            ushort* srcPtr = (ushort*)buffer;
+            byte* dstPtr = (byte*)data.Scan0;
+
+            for (int row = 0; row < height; ++row)
+            {
+                for (int col = 0; col < width; ++col)
+                    dstPtr[col] = (byte)(srcPtr[col] >> 8);
+
+                srcPtr += width;
+                dstPtr += data.Stride;
+            }
+
+            bitmap.UnlockBits(data);
+
+            return bitmap;
         }
 
         private static Bitmap Create8BppIndexedGrayBitmap(int width, int height)

@@ -12,10 +12,22 @@ namespace NorviTo
 
         private void e2vSensorSettingsDialog_Load(object sender, EventArgs e)
         {
+            numericUpDownIntegrationTime.Value = CaptureSettings.IntegrationTime;
+            comboBoxSensorGain.SelectedIndex = CaptureSettings.SensorGain;
+            comboBoxTriggeringLevel.SelectedIndex = GetSelectedIndexFromTriggeringLevel(CaptureSettings.TriggeringLevel);
+            textBoxCorrectionFolder.Text = CaptureSettings.CorrectionFilesFolder;
+            checkBoxUseCorrectionFiles.Checked = CaptureSettings.UseCorrectionFiles;
         }
 
         private void e2vSensorSettingsDialog_FormClosed(object sender, FormClosedEventArgs e)
         {
+            // FormClosed fires however the dialog closes, so edits are saved even without pressing
+            // Done.
+            CaptureSettings.IntegrationTime = (uint)numericUpDownIntegrationTime.Value;
+            CaptureSettings.SensorGain = comboBoxSensorGain.SelectedIndex;
+            CaptureSettings.TriggeringLevel = GetTriggeringLevelFromSelectedIndex(comboBoxTriggeringLevel.SelectedIndex);
+            CaptureSettings.CorrectionFilesFolder = textBoxCorrectionFolder.Text;
+            CaptureSettings.UseCorrectionFiles = checkBoxUseCorrectionFiles.Checked;
         }
 
         /// <summary>

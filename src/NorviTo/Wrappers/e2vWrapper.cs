@@ -9,8 +9,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using BitFactory.Logging;
-using NorviTo.Controller.Wrappers;
-using NorviTo.Wrappers.Messages;
 using Timer=System.Windows.Forms.Timer;
 
 namespace NorviTo.Wrappers
