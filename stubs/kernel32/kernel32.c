@@ -96,14 +96,14 @@ unsigned int GetPrivateProfileString(const char *lpAppName, const char *lpKeyNam
 
     if (text)
         find_key(text, lpAppName, lpKeyName, &section_end, &line_start, &line_end, &value, &len);
-    if (nSize == 0) {
-        free(text);
-        return 0;
+    if (nSize == 0)
+        len = 0;
+    else {
+        if (len > nSize - 1)
+            len = nSize - 1;
+        memcpy(lpReturnedString, value, len);
+        lpReturnedString[len] = '\0';
     }
-    if (len > nSize - 1)
-        len = nSize - 1;
-    memcpy(lpReturnedString, value, len);
-    lpReturnedString[len] = '\0';
     free(text);
     return (unsigned int)len;
 }
@@ -115,36 +115,29 @@ int WritePrivateProfileString(const char *lpAppName, const char *lpKeyName,
     const char *old = text ? text : "";
     const char *section_end, *line_start, *line_end, *value;
     size_t value_len;
-    FILE *f;
 
-    if (find_key(old, lpAppName, lpKeyName, &section_end, &line_start, &line_end, &value, &value_len)) {
+    int found = find_key(old, lpAppName, lpKeyName, &section_end, &line_start, &line_end, &value, &value_len);
+    FILE *f = fopen(lpFileName, "wb");
+
+    if (f && found) {
         /* Replace the value in place. */
-        f = fopen(lpFileName, "wb");
-        if (f) {
-            fwrite(old, 1, line_start - old, f);
-            fprintf(f, "%s=%s\n", lpKeyName, lpString);
-            fputs(line_end, f);
-        }
-    } else if (section_end) {
+        fwrite(old, 1, line_start - old, f);
+        fprintf(f, "%s=%s\n", lpKeyName, lpString);
+        fputs(line_end, f);
+    } else if (f && section_end) {
         /* Add the key at the end of its section. */
-        f = fopen(lpFileName, "wb");
-        if (f) {
-            fwrite(old, 1, section_end - old, f);
-            if (section_end > old && section_end[-1] != '\n')
-                fputc('\n', f);
-            fprintf(f, "%s=%s\n", lpKeyName, lpString);
-            fputs(section_end, f);
-        }
-    } else {
+        fwrite(old, 1, section_end - old, f);
+        if (section_end > old && section_end[-1] != '\n')
+            fputc('\n', f);
+        fprintf(f, "%s=%s\n", lpKeyName, lpString);
+        fputs(section_end, f);
+    } else if (f) {
         /* Add the section and the key at the end of the file. */
-        f = fopen(lpFileName, "wb");
-        if (f) {
-            size_t len = strlen(old);
-            fputs(old, f);
-            if (len && old[len - 1] != '\n')
-                fputc('\n', f);
-            fprintf(f, "[%s]\n%s=%s\n", lpAppName, lpKeyName, lpString);
-        }
+        size_t len = strlen(old);
+        fputs(old, f);
+        if (len && old[len - 1] != '\n')
+            fputc('\n', f);
+        fprintf(f, "[%s]\n%s=%s\n", lpAppName, lpKeyName, lpString);
     }
     free(text);
     if (!f)
