@@ -14,6 +14,7 @@ namespace CaptureExample
         static void Main(string[] args)
         {
             Application.EnableVisualStyles();
+            Application.ThreadException += (s, e) => MessageBox.Show(e.Exception.Message, "Capture Example");
             IXrayWrapper wrapper = args.Length > 0 && args[0] == "e2v" ? (IXrayWrapper)new e2vWrapper() : new BaeWrapper();
             Application.Run(new CaptureForm(wrapper));
         }
