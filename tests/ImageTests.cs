@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Runtime.InteropServices;
+using BitFactory.Logging;
 using DiamondIntegration;
 using NorviTo;
 using Xunit;
@@ -102,6 +103,20 @@ namespace Tests
                 Assert.InRange(marked, 300, 300 * 80 / 2);
                 Assert.Equal(0, pixels[0, 0]);
             }
+        }
+
+        [Fact]
+        public void AutoExposure_KeepsFullWhiteWhite_WhenTheBrightestPixelsReachTheCutoff()
+        {
+            AutoExposure.Logger = new CompositeLogger();
+            var image = new ushort[] { 1000, 20000, 40000, 65535 };
+            var mask = new byte[image.Length];
+            var imageHandle = GCHandle.Alloc(image, GCHandleType.Pinned);
+            var maskHandle = GCHandle.Alloc(mask, GCHandleType.Pinned);
+            AutoExposure.Apply(imageHandle.AddrOfPinnedObject(), maskHandle.AddrOfPinnedObject(), 2, 2);
+            imageHandle.Free();
+            maskHandle.Free();
+            Assert.Equal(65535, image[3]);
         }
 
         [Fact]

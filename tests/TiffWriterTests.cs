@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using BitMiracle.LibTiff.Classic;
 using DiamondIntegration;
 using NorviTo;
@@ -25,10 +27,13 @@ namespace Tests
             var date = new DateTime(2026, 3, 4, 5, 6, 7);
             var path = Path.Combine(_folder, "image.tif");
             var starts = new int[7];
+            var culture = Thread.CurrentThread.CurrentCulture;
 
             for (int i = 0; i < starts.Length; i++)
             {
                 CaptureSettings.BinnedCapture = i % 2 == 0;
+                // The date keeps its slashes whatever the culture's date separator.
+                Thread.CurrentThread.CurrentCulture = i == 1 ? new CultureInfo("de-DE") : culture;
                 using (var bitmap = ImageTests.Gray(220, 12, (x, y) => 0x4000))
                     TiffWriter.WriteTiff(bitmap, path, i == 0 ? 1846 : 0, date, i < 2);
 

@@ -35,22 +35,29 @@ namespace DiamondIntegration
                 nBytes += strFiles[i].Length + 1;
 
             // One more zero ends the list, so it ends with two zeros; for {"a.txt", "b"} that
-            // gives 6 + 2 + 1 = 9 bytes.
+            // gives 6 + 2 + 1 = 9 chars, 18 bytes as each char takes two.
             nBytes += 1;
+            nBytes *= 2;
 
-            // convert file list to ASCII
+            // convert file list to UTF-16
             byte[] ascii = new byte[nBytes];
             int iAscii = 0;
 
             for (int i = 0; i <= strFiles.GetUpperBound(0); i++)
             {
-                // Each char is written as a single byte, matching fWide being false below.
+                // Each char is written as two bytes, low byte first (UTF-16), matching fWide
+                // being true below.
                 for (int j = 0; j < strFiles[i].Length; j++)
+                {
                     ascii[iAscii++] = (byte) strFiles[i][j];
+                    ascii[iAscii++] = (byte) (strFiles[i][j] >> 8);
+                }
 
+                ascii[iAscii++] = 0;
                 ascii[iAscii++] = 0;
             }
 
+            ascii[iAscii++] = 0;
             ascii[iAscii++] = 0;
 
             // allocate global memory for the file list
@@ -71,7 +78,7 @@ namespace DiamondIntegration
             // pFiles is the offset from the start of the block to the list, which begins right
             // after the header.
             df.pFiles = Marshal.SizeOf< _DROPFILES>(df);
-            df.fWide = false;
+            df.fWide = true;
             Marshal.StructureToPtr< _DROPFILES>(df, lpszFiles, true);
 
             // copy file list to global memory
@@ -112,9 +119,17 @@ namespace DiamondIntegration
                 System.Runtime.InteropServices.ComTypes.
                     TYMED.TYMED_HGLOBAL;
 
-            // create data object and store objects
+            // create data object and store objects; it owns the block once SetData succeeds
             DataObject DataObj = new DataObject();
-            ((System.Runtime.InteropServices.ComTypes.IDataObject)DataObj).SetData(ref FMTEQ, ref STGMED, false);
+            try
+            {
+                ((System.Runtime.InteropServices.ComTypes.IDataObject)DataObj).SetData(ref FMTEQ, ref STGMED, true);
+            }
+            catch
+            {
+                Marshal.FreeHGlobal(lpszFiles);
+                throw;
+            }
 
             return DataObj;
         }

@@ -51,19 +51,19 @@ namespace DiamondIntegration
             NorviTo.CaptureSettings.UseInternationalTeeth = checkBoxInternational.Checked;
 
             NorviTo.CaptureSettings.AutomationApplyGamma = checkBoxGamma.Checked;
-            // The up-downs show no decimal places, so the int cast keeps the shown number; 80
-            // stays 80.
-            NorviTo.CaptureSettings.AutomationGammaAmount = (int)numericUpDownGammaAmount.Value;
+            // The up-downs show no decimal places, so a typed fraction is rounded as it is shown;
+            // 80.7 is shown and kept as 81.
+            NorviTo.CaptureSettings.AutomationGammaAmount = (int)Math.Round(numericUpDownGammaAmount.Value, MidpointRounding.AwayFromZero);
 
             NorviTo.CaptureSettings.AutomationApplyPreSmoothing = checkBoxPreSmoothing.Checked;
-            NorviTo.CaptureSettings.AutomationPreSmoothingStrength = (int)numericUpDownPreSmoothing.Value;
+            NorviTo.CaptureSettings.AutomationPreSmoothingStrength = (int)Math.Round(numericUpDownPreSmoothing.Value, MidpointRounding.AwayFromZero);
 
             NorviTo.CaptureSettings.AutomationApplySharpening = checkBoxSharpening.Checked;
-            NorviTo.CaptureSettings.AutomationSharpeningEffect = (int)numericUpDownSharpeningEffect.Value;
-            NorviTo.CaptureSettings.AutomationSharpeningStrength = (int)numericUpDownSharpeningStrength.Value;
+            NorviTo.CaptureSettings.AutomationSharpeningEffect = (int)Math.Round(numericUpDownSharpeningEffect.Value, MidpointRounding.AwayFromZero);
+            NorviTo.CaptureSettings.AutomationSharpeningStrength = (int)Math.Round(numericUpDownSharpeningStrength.Value, MidpointRounding.AwayFromZero);
 
             NorviTo.CaptureSettings.AutomationApplyPostSmoothing = checkBoxPostSmoothing.Checked;
-            NorviTo.CaptureSettings.AutomationPostSmoothingStrength = (int)numericUpDownPostSmoothing.Value;
+            NorviTo.CaptureSettings.AutomationPostSmoothingStrength = (int)Math.Round(numericUpDownPostSmoothing.Value, MidpointRounding.AwayFromZero);
         }
 
         private void buttonAdvanced_Click(object sender, EventArgs e)

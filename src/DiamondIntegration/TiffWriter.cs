@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using BitMiracle.LibTiff.Classic;
 using NorviTo;
@@ -44,7 +45,7 @@ namespace DiamondIntegration
 				{
 					tiff.SetField(TeethTag, 1, new long[] { teeth });
 				}
-				tiff.SetField(AcquisitionDateTag, acquisitionDate.ToString("MM/dd/yyyy HH:mm"));
+				tiff.SetField(AcquisitionDateTag, acquisitionDate.ToString("MM/dd/yyyy HH:mm", CultureInfo.InvariantCulture));
 				WriteMeasurementCalibration(tiff);
 
 				BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, bitmap.PixelFormat);
@@ -54,23 +55,29 @@ namespace DiamondIntegration
 				int lineLength = (int)Math.Round(4000d / (CaptureSettings.BinnedCapture ? 39d : 19.5));
 				int lineThickness = 2;
 				int lineOffset = 5;
-				for (int row = 0; row < bitmap.Height; row++)
+				try
 				{
-					// Only the first Width bytes of each stride are copied, which assumes one byte
-					// per pixel.
-					Marshal.Copy(new IntPtr(data.Scan0.ToInt64() + data.Stride * row), scanline, 0, bitmap.Width);
-					// The row test includes both ends, so rows 5 to 7 are painted white from
-					// column 5 onward.
-					if (drawCalLine && row >= lineOffset && row <= lineOffset + lineThickness)
+					for (int row = 0; row < bitmap.Height; row++)
 					{
-						for (int column = lineOffset; column < lineOffset + lineLength; column++)
+						// Only the first Width bytes of each stride are copied, which assumes one byte
+						// per pixel.
+						Marshal.Copy(new IntPtr(data.Scan0.ToInt64() + data.Stride * row), scanline, 0, bitmap.Width);
+						// The row test includes both ends, so rows 5 to 7 are painted white from
+						// column 5 onward.
+						if (drawCalLine && row >= lineOffset && row <= lineOffset + lineThickness)
 						{
-							scanline[column] = 255;
+							for (int column = lineOffset; column < lineOffset + lineLength; column++)
+							{
+								scanline[column] = 255;
+							}
 						}
+						tiff.WriteScanline(scanline, row);
 					}
-					tiff.WriteScanline(scanline, row);
 				}
-				bitmap.UnlockBits(data);
+				finally
+				{
+					bitmap.UnlockBits(data);
+				}
 				tiff.WriteDirectory();
 			}
 		}

@@ -29,7 +29,7 @@ namespace NorviTo
             // FormClosed fires however the dialog closes, so edits are saved even without pressing
             // Done.
             CaptureSettings.DynamicLineCorrection = checkBoxDynamicLineCorrection.Checked;
-            CaptureSettings.IntegrationTime = (uint)numericUpDownIntegrationTime.Value;
+            CaptureSettings.IntegrationTime = (uint)Math.Round(numericUpDownIntegrationTime.Value, MidpointRounding.AwayFromZero);
         }
 
         protected override void Dispose(bool disposing)

@@ -28,9 +28,9 @@ namespace NorviTo
             // Done.
             CaptureSettings.CorrectionFilesFolder = textBoxCorrectionFolder.Text;
             CaptureSettings.UseCustomImageFilter = checkBoxUseCustomImageFilter.Checked;
-            CaptureSettings.EqDetail = (int)numericUpDownEqDetail.Value;
-            CaptureSettings.EqStrength = (int)numericUpDownEqStrength.Value;
-            CaptureSettings.Smoothening = (int)numericUpDownSmoothening.Value;
+            CaptureSettings.EqDetail = (int)Math.Round(numericUpDownEqDetail.Value, MidpointRounding.AwayFromZero);
+            CaptureSettings.EqStrength = (int)Math.Round(numericUpDownEqStrength.Value, MidpointRounding.AwayFromZero);
+            CaptureSettings.Smoothening = (int)Math.Round(numericUpDownSmoothening.Value, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>

@@ -340,11 +340,12 @@ namespace NorviTo
 
         /// <summary>
         /// Writes every entry from startPoint.X to endPoint.X inclusive and leaves the rest
-        /// untouched; if startPoint.X exceeds endPoint.X nothing is written.
+        /// untouched; if startPoint.X exceeds endPoint.X nothing is written. A line of one entry
+        /// takes startPoint.Y.
         /// </summary>
         private static void PlotLookupLine(ushort[] lookupTable, Point startPoint, Point endPoint)
         {
-            var slope = (double)(endPoint.Y - startPoint.Y) / (double)(endPoint.X - startPoint.X);
+            var slope = endPoint.X == startPoint.X ? 0d : (double)(endPoint.Y - startPoint.Y) / (double)(endPoint.X - startPoint.X);
             for (var i = startPoint.X; i <= endPoint.X; i++)
             {
                 // This is the classic point-slope formula without needing a y-intercept

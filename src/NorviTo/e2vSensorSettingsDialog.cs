@@ -23,7 +23,7 @@ namespace NorviTo
         {
             // FormClosed fires however the dialog closes, so edits are saved even without pressing
             // Done.
-            CaptureSettings.IntegrationTime = (uint)numericUpDownIntegrationTime.Value;
+            CaptureSettings.IntegrationTime = (uint)Math.Round(numericUpDownIntegrationTime.Value, MidpointRounding.AwayFromZero);
             CaptureSettings.SensorGain = comboBoxSensorGain.SelectedIndex;
             CaptureSettings.TriggeringLevel = GetTriggeringLevelFromSelectedIndex(comboBoxTriggeringLevel.SelectedIndex);
             CaptureSettings.CorrectionFilesFolder = textBoxCorrectionFolder.Text;
