@@ -235,8 +235,8 @@ namespace NorviTo
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Advanced Settings";
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.e2vSensorSettingsDialog_FormClosed);
-            this.Load += new System.EventHandler(this.e2vSensorSettingsDialog_Load);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.e2vProSensorSettingsDialog_FormClosed);
+            this.Load += new System.EventHandler(this.e2vProSensorSettingsDialog_Load);
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownIntegrationTime)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();

@@ -12,7 +12,7 @@ namespace NorviTo
 
         }
 
-        private void e2vSensorSettingsDialog_Load(object sender, EventArgs e)
+        private void e2vProSensorSettingsDialog_Load(object sender, EventArgs e)
         {
             numericUpDownIntegrationTime.Value = CaptureSettings.IntegrationTime;
             comboBoxSensorGain.SelectedIndex = CaptureSettings.SensorGain;
@@ -22,7 +22,7 @@ namespace NorviTo
             checkBoxApplyNoiseReduction.Checked = CaptureSettings.ApplyPreSmoothing;
         }
 
-        private void e2vSensorSettingsDialog_FormClosed(object sender, FormClosedEventArgs e)
+        private void e2vProSensorSettingsDialog_FormClosed(object sender, FormClosedEventArgs e)
         {
             // FormClosed fires however the dialog closes, so edits are saved even without pressing
             // Done.
