@@ -50,7 +50,7 @@ namespace DiamondIntegration
             this.checkBoxBinned = new System.Windows.Forms.CheckBox();
             this.buttonDone = new System.Windows.Forms.Button();
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
-            this.label1 = new System.Windows.Forms.Label();
+            this.labelPatentPending = new System.Windows.Forms.Label();
             this.checkBoxInternational = new System.Windows.Forms.CheckBox();
             this.groupBoxEnhancement.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownSharpeningStrength)).BeginInit();
@@ -352,15 +352,15 @@ namespace DiamondIntegration
             this.buttonDone.Text = "Done";
             this.buttonDone.UseVisualStyleBackColor = true;
             // 
-            // label1
+            // labelPatentPending
             // 
-            this.label1.AutoSize = true;
-            this.label1.Enabled = false;
-            this.label1.Location = new System.Drawing.Point(67, 159);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(80, 13);
-            this.label1.TabIndex = 8;
-            this.label1.Text = "Patent Pending";
+            this.labelPatentPending.AutoSize = true;
+            this.labelPatentPending.Enabled = false;
+            this.labelPatentPending.Location = new System.Drawing.Point(67, 159);
+            this.labelPatentPending.Name = "labelPatentPending";
+            this.labelPatentPending.Size = new System.Drawing.Size(80, 13);
+            this.labelPatentPending.TabIndex = 8;
+            this.labelPatentPending.Text = "Patent Pending";
             // 
             // checkBoxInternational
             // 
@@ -379,7 +379,7 @@ namespace DiamondIntegration
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.ClientSize = new System.Drawing.Size(384, 301);
             this.Controls.Add(this.checkBoxInternational);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.labelPatentPending);
             this.Controls.Add(this.groupBoxEnhancement);
             this.Controls.Add(this.groupBoxSensor);
             this.Controls.Add(this.buttonDone);
@@ -429,7 +429,7 @@ namespace DiamondIntegration
         private System.Windows.Forms.CheckBox checkBoxBinned;
         private System.Windows.Forms.Button buttonDone;
         private System.Windows.Forms.ToolTip toolTip;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label labelPatentPending;
         private System.Windows.Forms.Button buttonLicensing;
         private System.Windows.Forms.CheckBox checkBoxInternational;
     }
