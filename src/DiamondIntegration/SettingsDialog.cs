@@ -28,17 +28,17 @@ namespace DiamondIntegration
             // The up-downs start disabled, so a setting that stays unchecked leaves them greyed
             // out.
             checkBoxGamma.Checked = NorviTo.CaptureSettings.AutomationApplyGamma;
-            numericUpDownGammaAmount.Value = (decimal)NorviTo.CaptureSettings.AutomationGammaAmount;
+            numericUpDownGammaAmount.Value = NorviTo.CaptureSettings.AutomationGammaAmount;
 
             checkBoxPreSmoothing.Checked = NorviTo.CaptureSettings.AutomationApplyPreSmoothing;
-            numericUpDownPreSmoothing.Value = (decimal)NorviTo.CaptureSettings.AutomationPreSmoothingStrength;
+            numericUpDownPreSmoothing.Value = NorviTo.CaptureSettings.AutomationPreSmoothingStrength;
 
             checkBoxSharpening.Checked = NorviTo.CaptureSettings.AutomationApplySharpening;
-            numericUpDownSharpeningEffect.Value = (decimal)NorviTo.CaptureSettings.AutomationSharpeningEffect;
-            numericUpDownSharpeningStrength.Value = (decimal)NorviTo.CaptureSettings.AutomationSharpeningStrength;
+            numericUpDownSharpeningEffect.Value = NorviTo.CaptureSettings.AutomationSharpeningEffect;
+            numericUpDownSharpeningStrength.Value = NorviTo.CaptureSettings.AutomationSharpeningStrength;
 
             checkBoxPostSmoothing.Checked = NorviTo.CaptureSettings.AutomationApplyPostSmoothing;
-            numericUpDownPostSmoothing.Value = (decimal)NorviTo.CaptureSettings.AutomationPostSmoothingStrength;
+            numericUpDownPostSmoothing.Value = NorviTo.CaptureSettings.AutomationPostSmoothingStrength;
         }
 
         /// <summary>

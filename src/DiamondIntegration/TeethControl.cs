@@ -131,7 +131,7 @@ namespace DiamondIntegration
         if(firstTooth == secondTooth)
           firstTooth = 0;
 
-        return ((firstTooth) * 100) + secondTooth;
+        return firstTooth * 100 + secondTooth;
       }
       set
       {

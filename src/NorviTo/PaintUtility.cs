@@ -28,13 +28,13 @@ namespace NorviTo
 			if(destSize.Width  / bitmapSize.Width * bitmapSize.Height <= destSize.Height)
 				return destSize.Width / bitmapSize.Width;
 			else
-				return destSize.Height / (float)bitmapSize.Height;
+				return destSize.Height / bitmapSize.Height;
 		}
 
         public static void DrawBitmapInsideRectangle(Graphics g, Bitmap bitmap, RectangleF rectangle, bool allowUpsizing) {
 			// Calculate the actual image size rectangle.
 			RectangleF sourceRect = new RectangleF(0, 0,
-				                                   (float) bitmap.Width, (float) bitmap.Height);
+				                                   bitmap.Width, bitmap.Height);
 
 			// Calculate the zoom-to-fit destination rectangle.
 			RectangleF destRect = rectangle;

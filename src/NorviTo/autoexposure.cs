@@ -20,11 +20,11 @@ namespace NorviTo
 
         private const double EqPercent = 0.005;
         private const double AnatomySearchWindowDivisor = 32;
-        private const double AdjustmentOffsetPercent = ((2.0 / 6.0));
+        private const double AdjustmentOffsetPercent = 2.0 / 6.0;
         /// <summary>
         /// This is 0.75 of full scale, 49151.25, and every adjustment point's Y is at least this.
         /// </summary>
-        private const double AdjustmentBaseIntensity = ((MaxPixelIntensity * 0.75));
+        private const double AdjustmentBaseIntensity = MaxPixelIntensity * 0.75;
         private const double AdjustmentPercent = 0.25;
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace NorviTo
         /// </summary>
         private static void PlotLookupLine(ushort[] lookupTable, Point startPoint, Point endPoint)
         {
-            var slope = endPoint.X == startPoint.X ? 0d : (double)(endPoint.Y - startPoint.Y) / (double)(endPoint.X - startPoint.X);
+            var slope = endPoint.X == startPoint.X ? 0d : (double)(endPoint.Y - startPoint.Y) / (endPoint.X - startPoint.X);
             for (var i = startPoint.X; i <= endPoint.X; i++)
             {
                 // This is the classic point-slope formula without needing a y-intercept
@@ -355,8 +355,8 @@ namespace NorviTo
 
         private static void PlotLookupCurve(ushort[] lookupTable, Point startPoint, Point controlPoint, Point endPoint)
         {
-            var slope1 = (double)(controlPoint.Y - startPoint.Y) / (double)(controlPoint.X - startPoint.X);
-            var slope2 = (double)(endPoint.Y - controlPoint.Y) / (double)(endPoint.X - controlPoint.X);
+            var slope1 = (double)(controlPoint.Y - startPoint.Y) / (controlPoint.X - startPoint.X);
+            var slope2 = (double)(endPoint.Y - controlPoint.Y) / (endPoint.X - controlPoint.X);
 
             //  Check to determine whether the slope is steep or not.
             if (System.Math.Abs(slope1) <= System.Math.Abs(slope2))
@@ -374,7 +374,7 @@ namespace NorviTo
                 // Perform a quadratic curve transformation starting at the start point.
                 for (var i = 0; i <= xSegmentLength; i++)
                 {
-                    var t = (double)i / (double)xSegmentLength;
+                    var t = (double)i / xSegmentLength;
                     lookupTable[startPoint.X + i] = (ushort)System.Math.Round(adjustY * System.Math.Pow(t, 2) + adjustYSlope * t + startPoint.Y);
                 }
             }

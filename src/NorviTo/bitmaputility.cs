@@ -155,7 +155,7 @@ namespace NorviTo
             int width = bitmap.Width;
             int height = bitmap.Height;
 
-            int filterFrame = (int)Math.Floor((double)radius / (double)2);
+            int filterFrame = (int)Math.Floor((double)radius / 2);
             int filterRadius = (filterFrame * 2) + 1;
             // This is the middle index of the sorted window: 9 values give index 4.
             int filterMidpoint = (int)Math.Floor(filterRadius * filterRadius / (double)2);
@@ -212,7 +212,7 @@ namespace NorviTo
 
             byte[] dst = new byte[width * height];
 
-            int filterFrame = (int)Math.Floor((double)radius / (double)2);
+            int filterFrame = (int)Math.Floor((double)radius / 2);
             int filterRadius = (filterFrame * 2) + 1;
             float filterRadius2 = filterRadius * filterRadius;
 
@@ -322,7 +322,7 @@ namespace NorviTo
             byte[] lookupTable = new byte[256];
 
             for (int index = 0; index < 256; ++index)
-                lookupTable[index] = (byte)Math.Min(255, (int)(((255.0 * Math.Pow(index / 255.0, 1.0 / amount)) + 0.5)));
+                lookupTable[index] = (byte)Math.Min(255, (int)(255.0 * Math.Pow(index / 255.0, 1.0 / amount) + 0.5));
 
             return lookupTable;
         }
@@ -333,7 +333,7 @@ namespace NorviTo
         /// </summary>
         private static byte[] SelectiveMeanPixels(byte[] src, int width, int height, int[] divisors, int radius, int black, int white)
         {
-            int filterFrame = (int)Math.Floor((double)radius / (double)2);
+            int filterFrame = (int)Math.Floor((double)radius / 2);
             byte[] meanApply = GetPictureFrame(src, width, height, filterFrame);
 
             int filterRadius = (filterFrame * 2) + 1;
@@ -424,7 +424,7 @@ namespace NorviTo
 
             for (int row = 0; row < bitmap.Height; ++row)
             {
-                Marshal.Copy(new IntPtr((bitmapData.Scan0.ToInt64() + (bitmapData.Stride * row))), 
+                Marshal.Copy(new IntPtr(bitmapData.Scan0.ToInt64() + bitmapData.Stride * row), 
                     dst, bitmap.Width * row, bitmap.Width);
             }
 
@@ -438,7 +438,7 @@ namespace NorviTo
 
             for (int row = 0; row < bitmap.Height; ++row)
             {
-                Marshal.Copy(src, bitmap.Width * row, new IntPtr((bitmapData.Scan0.ToInt64() + (bitmapData.Stride * row))),
+                Marshal.Copy(src, bitmap.Width * row, new IntPtr(bitmapData.Scan0.ToInt64() + bitmapData.Stride * row),
                     bitmap.Width);
             }
 
