@@ -571,14 +571,14 @@ namespace NorviTo.Wrappers
             // The serial bytes are read as one hex number and printed in decimal. For example,
             // bytes 00 12 D6 87 give 0x0012D687 = 1234567, so the correction file is
             // "1234567.raw".
-            var licenseFileName = GetE2VSerial(sensorInfo.pcSerialNumber).ToString(CultureInfo.InvariantCulture);
+            var correctionFileName = GetE2VSerial(sensorInfo.pcSerialNumber).ToString(CultureInfo.InvariantCulture);
 
             if (CaptureSettings.UseCorrectionFiles)
             {
                 // The correction file is named by the decimal serial with a .raw extension, inside
                 // CorrectionFilesFolder.
                 var file = Path.ChangeExtension(Path.Combine(CaptureSettings.CorrectionFilesFolder,
-                    licenseFileName.ToString(CultureInfo.InvariantCulture)), ".raw");
+                    correctionFileName), ".raw");
 
                 // A missing file stops arming before the native load is attempted.
                 if (!File.Exists(file))
