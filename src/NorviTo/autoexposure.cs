@@ -285,18 +285,17 @@ namespace NorviTo
         private static Point CalculateAdjustmentPoint(int anatomyCenterValue, int eqValue)
         {
             var result = Point.Empty;
-            int anatomyCenterValue_255;
 
             var eqIntensityScale = (double)MaxPixelIntensity / eqValue;
             // Maps the centre into equalized space: with eqValue 32768 a centre of 4000 becomes
             // 8000.
-            anatomyCenterValue_255 = (int)System.Math.Round(anatomyCenterValue * eqIntensityScale);
+            var equalizedAnatomyCenterValue = (int)System.Math.Round(anatomyCenterValue * eqIntensityScale);
 
             // Only centres below mid-grey get a point; brighter ones keep Point.Empty and the
             // plain equalized table.
-            if (anatomyCenterValue_255 < (MaxPixelIntensity / 2))
+            if (equalizedAnatomyCenterValue < (MaxPixelIntensity / 2))
             {
-                var anatomyCenterIntensity = (double)anatomyCenterValue_255;
+                var anatomyCenterIntensity = (double)equalizedAnatomyCenterValue;
                 // offsetIntensity lies one third of the way from the centre to 32767.5. Example:
                 // centre 8000 gives offset about 16255.8, ratio about 0.4921, X about 26189 and Y
                 // about 53215, so inputs near 26189 are lifted toward 53215.
