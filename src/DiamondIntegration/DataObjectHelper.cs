@@ -40,8 +40,8 @@ namespace DiamondIntegration
             nBytes *= 2;
 
             // convert file list to UTF-16
-            byte[] ascii = new byte[nBytes];
-            int iAscii = 0;
+            byte[] fileList = new byte[nBytes];
+            int fileListIndex = 0;
 
             for (int i = 0; i <= strFiles.GetUpperBound(0); i++)
             {
@@ -49,27 +49,25 @@ namespace DiamondIntegration
                 // being true below.
                 for (int j = 0; j < strFiles[i].Length; j++)
                 {
-                    ascii[iAscii++] = (byte) strFiles[i][j];
-                    ascii[iAscii++] = (byte) (strFiles[i][j] >> 8);
+                    fileList[fileListIndex++] = (byte) strFiles[i][j];
+                    fileList[fileListIndex++] = (byte) (strFiles[i][j] >> 8);
                 }
 
-                ascii[iAscii++] = 0;
-                ascii[iAscii++] = 0;
+                fileList[fileListIndex++] = 0;
+                fileList[fileListIndex++] = 0;
             }
 
-            ascii[iAscii++] = 0;
-            ascii[iAscii++] = 0;
+            fileList[fileListIndex++] = 0;
+            fileList[fileListIndex++] = 0;
 
             // allocate global memory for the file list
 
-            IntPtr lpszFiles = IntPtr.Zero;
-
-            lpszFiles =
+            IntPtr dropFiles =
                 Marshal.AllocHGlobal(Marshal.SizeOf< _DROPFILES>(
                     new _DROPFILES()) + nBytes);
 
             // if out of memory, exit
-            if (lpszFiles == IntPtr.Zero)
+            if (dropFiles == IntPtr.Zero)
                 return null;
 
             // create a _DROPFILES object and copy it to global memory
@@ -79,59 +77,59 @@ namespace DiamondIntegration
             // after the header.
             df.pFiles = Marshal.SizeOf< _DROPFILES>(df);
             df.fWide = true;
-            Marshal.StructureToPtr< _DROPFILES>(df, lpszFiles, true);
+            Marshal.StructureToPtr< _DROPFILES>(df, dropFiles, true);
 
             // copy file list to global memory
-            // (memory blocks are pointers, so use IntPtr for aribmetic)
+            // (memory blocks are pointers, so use IntPtr for arithmetic)
 
-            IntPtr lpFiles = new IntPtr(lpszFiles.ToInt64() +
+            IntPtr fileListPtr = new IntPtr(dropFiles.ToInt64() +
                                         Marshal.SizeOf< _DROPFILES>(df));
 
             // The list is copied to that same offset, so it lands where pFiles points.
-            Marshal.Copy(ascii, 0, lpFiles, nBytes);
+            Marshal.Copy(fileList, 0, fileListPtr, nBytes);
 
             // create a format
             short CF_HDROP = 15;
 
-            System.Runtime.InteropServices.ComTypes.FORMATETC FMTEQ =
+            System.Runtime.InteropServices.ComTypes.FORMATETC format =
                 new System.Runtime.InteropServices.ComTypes.
                 FORMATETC();
 
-            FMTEQ.cfFormat = CF_HDROP;
-            FMTEQ.dwAspect =
+            format.cfFormat = CF_HDROP;
+            format.dwAspect =
                 System.Runtime.InteropServices.ComTypes.DVASPECT.
                 DVASPECT_CONTENT;
             // -1 asks for the whole content rather than one page.
-            FMTEQ.lindex = -1;
-            FMTEQ.tymed =
+            format.lindex = -1;
+            format.tymed =
                 System.Runtime.InteropServices.ComTypes.
                     TYMED.TYMED_HGLOBAL;
 
             // create medium and copy everything to it
 
-            System.Runtime.InteropServices.ComTypes.STGMEDIUM STGMED =
+            System.Runtime.InteropServices.ComTypes.STGMEDIUM medium =
                 new System.Runtime.InteropServices.ComTypes.
                 STGMEDIUM();
 
             // The medium carries the one block holding both the header and the list.
-            STGMED.unionmember = lpszFiles;
-            STGMED.tymed =
+            medium.unionmember = dropFiles;
+            medium.tymed =
                 System.Runtime.InteropServices.ComTypes.
                     TYMED.TYMED_HGLOBAL;
 
             // create data object and store objects; it owns the block once SetData succeeds
-            DataObject DataObj = new DataObject();
+            DataObject dataObject = new DataObject();
             try
             {
-                ((System.Runtime.InteropServices.ComTypes.IDataObject)DataObj).SetData(ref FMTEQ, ref STGMED, true);
+                ((System.Runtime.InteropServices.ComTypes.IDataObject)dataObject).SetData(ref format, ref medium, true);
             }
             catch
             {
-                Marshal.FreeHGlobal(lpszFiles);
+                Marshal.FreeHGlobal(dropFiles);
                 throw;
             }
 
-            return DataObj;
+            return dataObject;
         }
 
         #endregion
