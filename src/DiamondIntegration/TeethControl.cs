@@ -154,46 +154,46 @@ namespace DiamondIntegration
       var teeth = new List<int>();
 
       // When the high part is 0 the value is a single tooth, handled as a one-tooth range.
-      int a = dexisTeeth / 100,
-          b = dexisTeeth % 100;
-      if(a == 0) a = b;
+      int firstTooth = dexisTeeth / 100,
+          lastTooth = dexisTeeth % 100;
+      if(firstTooth == 0) firstTooth = lastTooth;
 
       // The primary list is used as soon as either number is above 50.
-      var primary = a > 50 || b > 50;
-      var x = Array.IndexOf(FdiPermanents, a);
-      var y = Array.IndexOf(FdiPermanents, b);
-      if(x == -1) x = Array.IndexOf(FdiPrimaries, a);
-      if(y == -1) y = Array.IndexOf(FdiPrimaries, b);
+      var primary = firstTooth > 50 || lastTooth > 50;
+      var firstIndex = Array.IndexOf(FdiPermanents, firstTooth);
+      var lastIndex = Array.IndexOf(FdiPermanents, lastTooth);
+      if(firstIndex == -1) firstIndex = Array.IndexOf(FdiPrimaries, firstTooth);
+      if(lastIndex == -1) lastIndex = Array.IndexOf(FdiPrimaries, lastTooth);
       // Unknown numbers give an empty array instead of throwing.
-      if(x == -1 || y == -1) return new int[0];
+      if(firstIndex == -1 || lastIndex == -1) return new int[0];
 
-      if(x > y)
+      if(firstIndex > lastIndex)
       {
-        var t = x;
-        x = y;
-        y = t;
+        var t = firstIndex;
+        firstIndex = lastIndex;
+        lastIndex = t;
       }
 
       var list = primary ? FdiPrimaries : FdiPermanents;
       // Both indices fall in the upper row (0–15) or both fall in the lower row (16–31).
-      if((x < 16 && y < 16) || (x > 15 && y > 15))
+      if((firstIndex < 16 && lastIndex < 16) || (firstIndex > 15 && lastIndex > 15))
       {
-        for(int i = x; i <= y; i++)
+        for(int i = firstIndex; i <= lastIndex; i++)
           teeth.Add(list[i]);
       }
       else
       {
-        // Across arches, the same column span is taken on both rows. For 1644, x = 2 and y = 20,
-        // giving 16–14 and 46–44.
-        var x1 = Math.Min(x, y - 16);
-        var y1 = Math.Max(x, y - 16);
-        var x2 = Math.Min(x + 16, y);
-        var y2 = Math.Max(x + 16, y);
+        // Across arches, the same column span is taken on both rows. For 1644,
+        // firstIndex = 2 and lastIndex = 20, giving 16–14 and 46–44.
+        var upperStart = Math.Min(firstIndex, lastIndex - 16);
+        var upperEnd = Math.Max(firstIndex, lastIndex - 16);
+        var lowerStart = Math.Min(firstIndex + 16, lastIndex);
+        var lowerEnd = Math.Max(firstIndex + 16, lastIndex);
 
-        for(int i = x1; i <= y1; i++)
+        for(int i = upperStart; i <= upperEnd; i++)
           teeth.Add(list[i]);
 
-        for(int i = x2; i <= y2; i++)
+        for(int i = lowerStart; i <= lowerEnd; i++)
           teeth.Add(list[i]);
       }
 
@@ -262,10 +262,10 @@ namespace DiamondIntegration
       if(e.Button != MouseButtons.Left || e.Clicks != 1)
         return;
 
-      var bw = _bitewings.FirstOrDefault(b => b.Bounds.Contains(e.Location));
-      if(bw != null)
+      var bitewing = _bitewings.FirstOrDefault(b => b.Bounds.Contains(e.Location));
+      if(bitewing != null)
       {
-        switch(bw.Index)
+        switch(bitewing.Index)
         {
         // Each code spans three columns on both arches. For example, 1846 expands to 18–16 and
         // 48–46.
@@ -285,48 +285,48 @@ namespace DiamondIntegration
         if(tooth == null)
           return;
 
-        var n = checkBoxPrimary.Checked ? tooth.Primary : tooth.Permanent;
-        // Here a is the first selected tooth (0 if only one is selected), and b is the last or
-        // only one.
-        var a = SelectedTeeth / 100;
-        var b = SelectedTeeth % 100;
+        var clickedTooth = checkBoxPrimary.Checked ? tooth.Primary : tooth.Permanent;
+        // Here firstTooth is the first selected tooth (0 if only one is selected), and lastTooth is
+        // the last or only one.
+        var firstTooth = SelectedTeeth / 100;
+        var lastTooth = SelectedTeeth % 100;
 
         if(tooth.Selected)
         {
           // Clicking the first tooth leaves the last one, and any other selected tooth leaves the
           // first. A lone selected tooth therefore resolves to 0 and clears the selection.
-          SelectedTeeth = a == n ? b : a;
+          SelectedTeeth = firstTooth == clickedTooth ? lastTooth : firstTooth;
         }
         else
         {
-          if(a == 0)
+          if(firstTooth == 0)
           {
-            if(b == 0)
+            if(lastTooth == 0)
             {
-              SelectedTeeth = n;
+              SelectedTeeth = clickedTooth;
             }
             else
             {
-              var i = Array.IndexOf(FdiPermanents, n);
-              var x = Array.IndexOf(FdiPermanents, b);
-              if(i == -1) i = Array.IndexOf(FdiPrimaries, n);
-              if(x == -1) x = Array.IndexOf(FdiPrimaries, b);
+              var clickedIndex = Array.IndexOf(FdiPermanents, clickedTooth);
+              var lastIndex = Array.IndexOf(FdiPermanents, lastTooth);
+              if(clickedIndex == -1) clickedIndex = Array.IndexOf(FdiPrimaries, clickedTooth);
+              if(lastIndex == -1) lastIndex = Array.IndexOf(FdiPrimaries, lastTooth);
               // Lower-row indices fold to their column, so a tooth in the other arch can extend
               // the selection into a cross-arch block. For example, with 16 selected, clicking 44
               // compares columns 2 and 4 and gives 4416.
-              if(i > 15) i -= 16;
-              if(x > 15) x -= 16;
+              if(clickedIndex > 15) clickedIndex -= 16;
+              if(lastIndex > 15) lastIndex -= 16;
 
-              if(Math.Abs(i - x) < BoundsWidth)
-                SelectedTeeth = (n * 100) + b;
+              if(Math.Abs(clickedIndex - lastIndex) < BoundsWidth)
+                SelectedTeeth = (clickedTooth * 100) + lastTooth;
               else
-                SelectedTeeth = n;
+                SelectedTeeth = clickedTooth;
             }
           }
           else
           {
             // An existing range is replaced by the clicked tooth rather than extended.
-            SelectedTeeth = n;
+            SelectedTeeth = clickedTooth;
           }
         }
 
