@@ -156,9 +156,9 @@ namespace NorviTo
             int height = bitmap.Height;
 
             int filterFrame = (int)Math.Floor((double)radius / 2);
-            int filterRadius = (filterFrame * 2) + 1;
+            int filterSize = (filterFrame * 2) + 1;
             // This is the middle index of the sorted window: 9 values give index 4.
-            int filterMidpoint = (int)Math.Floor(filterRadius * filterRadius / (double)2);
+            int filterMidpoint = (int)Math.Floor(filterSize * filterSize / (double)2);
 
             byte[] src = new byte[width * height];
             CopyFromBitmap(bitmap, src);
@@ -174,10 +174,10 @@ namespace NorviTo
                     int pixelIndex = GetPixelIndex(width, col, row);
 
                     List<byte> window = new List<byte>();
-                    for (int k = 0; k < filterRadius; k++)
+                    for (int k = 0; k < filterSize; k++)
                     {
                         int maskIndex = GetPixelIndex(width, col - filterFrame, row - filterFrame + k);
-                        for (int l = 0; l < filterRadius; l++)
+                        for (int l = 0; l < filterSize; l++)
                         {
                             window.Add(src[maskIndex]);
                             ++maskIndex;
@@ -213,8 +213,8 @@ namespace NorviTo
             byte[] dst = new byte[width * height];
 
             int filterFrame = (int)Math.Floor((double)radius / 2);
-            int filterRadius = (filterFrame * 2) + 1;
-            float filterRadius2 = filterRadius * filterRadius;
+            int filterSize = (filterFrame * 2) + 1;
+            float filterArea = filterSize * filterSize;
 
             for (int row = 0; row < height; ++row)
             {
@@ -234,7 +234,7 @@ namespace NorviTo
                         // Output is src + (src - mean) * (valid / window size) * amount / 10.
                         // Example: a 3x3 window with all 9 valid, src 120, mean 100 and amount 10
                         // gives 140; with 3 valid it gives 126 after truncation.
-                        reducedValues = (src[pixelIndex] - meanApply[pixelIndex]) * (divisor / (float)filterRadius2);
+                        reducedValues = (src[pixelIndex] - meanApply[pixelIndex]) * (divisor / filterArea);
                         reducedValues *= amount / 10.0f;
                         reducedValues += src[pixelIndex];
                     }
@@ -336,7 +336,7 @@ namespace NorviTo
             int filterFrame = (int)Math.Floor((double)radius / 2);
             byte[] meanApply = GetPictureFrame(src, width, height, filterFrame);
 
-            int filterRadius = (filterFrame * 2) + 1;
+            int filterSize = (filterFrame * 2) + 1;
          
             for (int row = filterFrame; row < height - filterFrame; ++row)
             {
@@ -346,10 +346,10 @@ namespace NorviTo
 
                     int totalPixelValue = 0;
                     int validPixels = 0;
-                    for (int filterRow = 0; filterRow < filterRadius; ++filterRow)
+                    for (int filterRow = 0; filterRow < filterSize; ++filterRow)
                     {
                         int maskIndex = GetPixelIndex(width, col - filterFrame, row - filterFrame + filterRow);
-                        for (int filterCol = 0; filterCol < filterRadius; ++filterCol)
+                        for (int filterCol = 0; filterCol < filterSize; ++filterCol)
                         {
                             if (src[maskIndex] > black && src[maskIndex] < white)
                             {
