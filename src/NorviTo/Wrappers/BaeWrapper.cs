@@ -653,18 +653,18 @@ namespace NorviTo.Wrappers
             if(CaptureSettings.EnableDiagnosticLogging)
             {
                 // Set the log media target to a file, set the log level to trace, and enable logging.
-                uint BAE_returnCode = fiAPI_SetLogMedia(API_LOG_MEDIA_FILE, System.IO.Path.Combine(CaptureSettings.UserAppDataPath, "BAE.log"), true, false, (2048 * 1024), false);
-                CheckXrayReturn(BAE_returnCode, nameof(fiAPI_SetLogMedia));
+                uint logReturnCode = fiAPI_SetLogMedia(API_LOG_MEDIA_FILE, System.IO.Path.Combine(CaptureSettings.UserAppDataPath, "BAE.log"), true, false, (2048 * 1024), false);
+                CheckXrayReturn(logReturnCode, nameof(fiAPI_SetLogMedia));
 
                 // Set the log folder to the user's application data folder.
-                BAE_returnCode = fiAPI_SetLogFileFolder(CaptureSettings.UserAppDataPath);
-                CheckXrayReturn(BAE_returnCode, nameof(fiAPI_SetLogFileFolder));
+                logReturnCode = fiAPI_SetLogFileFolder(CaptureSettings.UserAppDataPath);
+                CheckXrayReturn(logReturnCode, nameof(fiAPI_SetLogFileFolder));
 
-                BAE_returnCode = fiAPI_SetLogLevel(API_LOG_LEVEL_TRACE);
-                CheckXrayReturn(BAE_returnCode, nameof(fiAPI_SetLogLevel));
+                logReturnCode = fiAPI_SetLogLevel(API_LOG_LEVEL_TRACE);
+                CheckXrayReturn(logReturnCode, nameof(fiAPI_SetLogLevel));
 
-                BAE_returnCode = fiAPI_EnableLog(API_LOG_ON);
-                CheckXrayReturn(BAE_returnCode, nameof(fiAPI_EnableLog));
+                logReturnCode = fiAPI_EnableLog(API_LOG_ON);
+                CheckXrayReturn(logReturnCode, nameof(fiAPI_EnableLog));
             }
 
             // Set the correction file folder to the common application data folder.

@@ -554,11 +554,11 @@ namespace NorviTo.Wrappers
             }
             finally
             {
-                var t = deviceInfo.eSensorType == tSensorType.eDemoniac600
+                var paramType = deviceInfo.eSensorType == tSensorType.eDemoniac600
                     ? typeof(XRay_PARAM_DEMONIAC_600)
                     : typeof(XRay_PARAM_DEMONIAC_900);
 
-                Marshal.DestroyStructure(param, t);
+                Marshal.DestroyStructure(param, paramType);
                 Marshal.FreeHGlobal(param);
             }
 
