@@ -14,7 +14,7 @@ namespace Tests
         /// </summary>
         private class ClickableTeethControl : TeethControl
         {
-            public void Click(int x, int y) => OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+            public void ClickAt(int x, int y) => OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
         }
 
         // Teeth are 36 x 90 at a 38 pixel pitch; the bitewings lie between the rows.
@@ -32,31 +32,31 @@ namespace Tests
                 var changes = 0;
                 teeth.SelectedTeethChanged += (s, e) => changes++;
 
-                teeth.Click(64, 113);
+                teeth.ClickAt(64, 113);
                 Assert.Equal(1846, teeth.SelectedTeeth);
-                teeth.Click(Upper(4).X, Upper(4).Y);
+                teeth.ClickAt(Upper(4).X, Upper(4).Y);
                 Assert.Equal(14, teeth.SelectedTeeth);
-                teeth.Click(Upper(2).X, Upper(2).Y);
+                teeth.ClickAt(Upper(2).X, Upper(2).Y);
                 Assert.Equal(1614, teeth.SelectedTeeth);
-                teeth.Click(Upper(4).X, Upper(4).Y);
+                teeth.ClickAt(Upper(4).X, Upper(4).Y);
                 Assert.Equal(16, teeth.SelectedTeeth);
                 // 44 after 16 assigns 4416, the block of 16 to 14 and 46 to 44, which reads back in
                 // index order.
-                teeth.Click(Lower(4).X, Lower(4).Y);
+                teeth.ClickAt(Lower(4).X, Lower(4).Y);
                 Assert.Equal(1644, teeth.SelectedTeeth);
-                teeth.Click(Lower(4).X, Lower(4).Y);
+                teeth.ClickAt(Lower(4).X, Lower(4).Y);
                 Assert.Equal(16, teeth.SelectedTeeth);
-                teeth.Click(Upper(6).X, Upper(6).Y);
+                teeth.ClickAt(Upper(6).X, Upper(6).Y);
                 Assert.Equal(12, teeth.SelectedTeeth);
-                teeth.Click(Upper(6).X, Upper(6).Y);
+                teeth.ClickAt(Upper(6).X, Upper(6).Y);
                 Assert.Equal(0, teeth.SelectedTeeth);
                 Assert.Equal(8, changes);
 
-                teeth.Click(Upper(5).X, Upper(5).Y);
+                teeth.ClickAt(Upper(5).X, Upper(5).Y);
                 Assert.Equal(13, teeth.SelectedTeeth);
                 Ui.Find<CheckBox>(teeth, "checkBoxPrimary").Checked = true;
                 Assert.Equal(53, teeth.SelectedTeeth);
-                teeth.Click(Upper(7).X, Upper(7).Y);
+                teeth.ClickAt(Upper(7).X, Upper(7).Y);
                 Assert.Equal(5351, teeth.SelectedTeeth);
             }
         }
